@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Declared for UIManager's pools; nothing in this build calls it.
+/// </summary>
+public class EnemyUiFollower : MonoBehaviour {
+}

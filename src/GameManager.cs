@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The game's state, read and written by UIManager and the other managers. Its public fields are
+/// the values the save keeps.
+/// </summary>
+public class GameManager : MonoBehaviour {
+    public static GameManager Instance;
+
+    [Header("Wave")]
+    public int onWaveNum = 1;
+    public double baseEnemyHp = 10;
+    public int onMapNum;
+    public int maxBossRushWave;
+    public bool movedTower;
+
+    [Header("Resources")]
+    public int resGold;
+    public int resGems;
+    public int resBps;
+    public int resOrbs;
+
+    [Header("Stats")]
+    public int statHighestWave = 1;
+    public int statTimePlayed;
+    public float statCurrRunTime;
+    public int statPrestiges;
+    public int statGoldEarned;
+    public int statGemsEarned;
+    public int statBpsEarned;
+    public int statPowerSpellsUsed;
+    public int statOrcHordeKills;
+    public float statMoneySpent;
+
+    [Header("Settings")]
+    public bool settingsMusic = true;
+    public bool settingsSounds = true;
+    public float settings2xSpeed = 1f;
+
+    [Header("IAPs")]
+    public bool iap2xGoldDrop;
+    public bool iap2xGameSpeed;
+    public bool iap2xAdRewards;
+    public bool iapSkipAds;
+    public bool iapOfflineGold;
+    public float iap2xSpeedTemp;
+
+    [Header("Ads")]
+    public int adsWatched;
+    public int adMilestones;
+
+    [Header("Times")]
+    [NonSerialized]
+    public DateTime currTime = DateTime.Now;
+    public string dailyPlayNextTime = DateTime.Now.ToString();
+    public int dailyPlayConsecDays = 1;
+
+    [Header("Research")]
+    public int resLvlSkill1 = 1;
+    public int resLvlSkill3 = 1;
+    public int resLvlSkill5 = 1;
+    public int resLvlSkill6 = 1;
+    public int auraLvl2;
+    public int auraLvl6;
+    public int auraLvl12;
+    public int artLvl5;
+    public int artNextLvl = 25;
+
+    [Header("Cards")]
+    public int cardOfflineGold1;
+    public int cardOfflineGold2;
+    public int cardOfflineGold3;
+    public int cardOfflineGold4;
+    public int cardOfflineGold5;
+    public int cardBossRushWave1;
+    public int cardBossRushWave2;
+    public int cardBossRushWave3;
+    public int cardBossRushWave4;
+    public int cardBossRushWave5;
+    public int cardChallengeHp1;
+    public int cardChallengeHp2;
+    public int cardChallengeHp3;
+    public int cardChallengeHp4;
+    public int cardChallengeHp5;
+    public int cardChallengeOrbs1;
+    public int cardChallengeOrbs2;
+    public int cardChallengeOrbs3;
+    public int cardChallengeOrbs4;
+    public int cardChallengeOrbs5;
+
+    [Header("Skills")]
+    public int useSkillNum1;
+    public int useSkillNum2;
+    public int useSkillNum3;
+    public int useSkillNum4;
+    public float skillActive1;
+    public float skillActive2;
+    public float skillActive3;
+    public float skillActive4;
+    public float skillActive5;
+    public float skillActive6;
+    public float skillActive7;
+    public float skillActive8;
+    public float skillCooldown1;
+    public float skillCooldown2;
+    public float skillCooldown3;
+    public float skillCooldown4;
+    public float skillCooldown5;
+    public float skillCooldown6;
+    public float skillCooldown7;
+    public float skillCooldown8;
+
+    [Header("Missions")]
+    public int m7Num;
+    public int m8Num;
+    public int m9Num;
+    public int m7CurrVal;
+    public int m8CurrVal;
+    public int m9CurrVal;
+
+    [Header("Events")]
+    [NonSerialized]
+    public int tournStatus;
+    [NonSerialized]
+    public int bountyStatus;
+    public int bountyEnemy;
+    public double bountyMaxHp;
+    public double bountyCurrHp;
+    public int bountySpawns = 3;
+    [NonSerialized]
+    public bool bountyIsSpawned;
+    public string challengeMapNextDate = DateTime.Now.ToString();
+    public int challengeMapKillRecord;
+    public int leadChalMapKills;
+    public float orcHordeActiveTime;
+    public float orcHordeNextTime;
+
+    //Awake
+    void Awake() {
+        //Set Instance
+        Instance = this;
+    }
+
+    //Calc Enemy HP
+    public double calcNewEnemyHp(double hp, int fromWave, int toWave) {
+        return hp;
+    }
+
+    //Skill Times
+    public float getMaxSkillActiveTime(int skillNum) {
+        return 0;
+    }
+
+    public float getMaxSkillCooldownTime(int skillNum) {
+        return 0;
+    }
+
+    //Missions
+    public void checkMissionCompletion() {
+    }
+
+    //Check Times
+    public void checkTimes() {
+    }
+
+    //Bounty Boss
+    public string getBountyName() {
+        return string.Empty;
+    }
+
+    public string getBountySkillText() {
+        return string.Empty;
+    }
+}
