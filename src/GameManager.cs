@@ -138,6 +138,9 @@ public class GameManager : MonoBehaviour {
     public float orcHordeActiveTime;
     public float orcHordeNextTime;
 
+    float timePlayedCounter;
+    float checkTimesTimer;
+
     //Awake
     void Awake() {
         //Set Instance
@@ -164,6 +167,51 @@ public class GameManager : MonoBehaviour {
 
     //Check Times
     public void checkTimes() {
+        currTime = DateTime.Now;
+
+        //Daily Play
+        if (currTime >= Convert.ToDateTime(dailyPlayNextTime)) {
+            UIManager.Instance.dailyPlayButton.SetActive(true);
+        }
+
+        //Packs
+        // Each offer runs for the first 3, 8 or 24 hours of play, as clickedPackButton counts.
+        UIManager.Instance.packStarterButton.SetActive(statTimePlayed < 60 * 60 * 3);
+        UIManager.Instance.packProButton.SetActive(statTimePlayed < 60 * 60 * 8);
+        UIManager.Instance.packEpicButton.SetActive(statTimePlayed < 60 * 60 * 24);
+    }
+
+    //Update
+    void Update() {
+        currTime = DateTime.Now;
+
+        //Time Played
+        // Counted in real seconds, whatever the game speed.
+        timePlayedCounter += Time.unscaledDeltaTime;
+        if (timePlayedCounter >= 1) {
+            int secs = (int)timePlayedCounter;
+            statTimePlayed += secs;
+            timePlayedCounter -= secs;
+        }
+
+        //Check Times Once a Minute
+        checkTimesTimer += Time.unscaledDeltaTime;
+        if (checkTimesTimer >= 60) {
+            checkTimesTimer = 0;
+            checkTimes();
+        }
+
+        //Temporary 2x Speed
+        if (iap2xSpeedTemp > 0) {
+            iap2xSpeedTemp -= Time.unscaledDeltaTime;
+            if (iap2xSpeedTemp <= 0) {
+                iap2xSpeedTemp = 0;
+                // Back to 1, or to 2 with the bought perk.
+                settings2xSpeed = iap2xGameSpeed ? 2f : 1f;
+                UIManager.Instance.videoAdSpeedIcon.SetActive(false);
+            }
+        }
+        Time.timeScale = settings2xSpeed;
     }
 
     //Bounty Boss

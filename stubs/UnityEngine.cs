@@ -252,6 +252,7 @@ namespace UnityEngine {
 
     public static class Time {
         public static float deltaTime;
+        public static float unscaledDeltaTime;
         public static float timeScale = 1f;
     }
 
@@ -317,6 +318,7 @@ namespace UnityEngine {
         }
 
         public static void runFrame(float seconds) {
+            Time.unscaledDeltaTime = seconds;
             Time.deltaTime = seconds * Time.timeScale;
             List<GameObject> frame = new List<GameObject>(objects);
             List<Component> toUpdate = new List<Component>();
