@@ -161,7 +161,7 @@ public static class SceneBuilder {
             point.position = points[i];
             enemyManager.listUsePath.Add(point);
         }
-        enemyManager.enemyPrefab = addEnemy("Goblin", false, null);
+        enemyManager.enemyPrefab = addEnemy("Orc", false, null);
         enemyManager.listBountyBosses = new List<Enemy> {
             addEnemy("Ogre Chief", true, "Takes half damage from melee towers."),
             addEnemy("Bone Dragon", true, "Heals 5% of its HP every 10 seconds."),

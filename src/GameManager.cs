@@ -149,6 +149,35 @@ public class GameManager : MonoBehaviour {
 
     //Calc Enemy HP
     public double calcNewEnemyHp(double hp, int fromWave, int toWave) {
+        // Steps the HP from one wave to another. Each wave i adds what doChallengeMap adds for
+        // wave i, so calcNewEnemyHp(10, 1, w) is a new game's HP on wave w.
+        for (int i = fromWave; i < toWave; ++i) {
+            int x0 = i / 20;
+            int x1 = 1 + (i / 50);
+            int x2 = 1 + (i / 120);
+            int x3 = 1 + 2 * (i / 250);
+            int x4 = 1 + 2 * (i / 400);
+            int x5 = 1 + 3 * (i / 750);
+            int x6 = 1 + 3 * (i / 1000);
+            int x7 = 1;
+            if (i >= 2000) {
+                x7 = 2 + 2 * ((i - 2000) / 200);
+            }
+            int x8 = 1;
+            if (i >= 3500) {
+                x8 = 3 + 3 * ((i - 3500) / 150);
+            }
+            int x9 = 1;
+            if (i >= 5000) {
+                x9 = 4 + 4 * ((i - 5000) / 100);
+            }
+            int x10 = 1;
+            if (i >= 10000) {
+                x10 = 5 + 5 * ((i - 10000) / 100);
+            }
+            float additive = 2f + (float)x0 * x1 * x2 * x3 * x4 * x5 * x6 * x7 * x8 * x9 * x10;
+            hp += System.Math.Round((double)(additive * i), 0);
+        }
         return hp;
     }
 
@@ -199,6 +228,24 @@ public class GameManager : MonoBehaviour {
         if (checkTimesTimer >= 60) {
             checkTimesTimer = 0;
             checkTimes();
+        }
+
+        //Orc Horde
+        UIManager ui = UIManager.Instance;
+        if (orcHordeNextTime > 0) {
+            orcHordeNextTime -= Time.deltaTime;
+        }
+        if (orcHordeActiveTime > 0) {
+            orcHordeActiveTime -= Time.deltaTime;
+            ui.orcHordeText.text = Math.Ceiling(orcHordeActiveTime) + "s";
+        } else if (orcHordeNextTime > 0) {
+            ui.orcHordeText.text = "N/A";
+            ui.orcHordeText.color = UIManager.colorWhite;
+            ui.orcHordeImage.color = UIManager.colorWhiteFaded;
+        } else {
+            ui.orcHordeText.text = "Ready!";
+            ui.orcHordeText.color = UIManager.colorYellow;
+            ui.orcHordeImage.color = UIManager.colorWhite;
         }
 
         //Temporary 2x Speed

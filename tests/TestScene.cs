@@ -20,6 +20,12 @@ public static class TestScene {
         return dir;
     }
 
+    // Wave enemies and orcs stand at the path's start, so that none leaks while a test waits.
+    public static void holdEnemies() {
+        EnemyManager.Instance.enemyPrefab.speed = 0;
+        foreach (Enemy enemy in EnemyManager.Instance.listCurrEnemies) { enemy.speed = 0; }
+    }
+
     // Ends the tutorial, which gates the event and pack windows.
     public static void endTutorial() {
         DataManager.Instance.onTutNum = 99;
