@@ -114,12 +114,16 @@ public class GameManager : MonoBehaviour {
     public float skillCooldown8;
 
     [Header("Missions")]
-    public int m7Num;
+    // A mission's type (5: use power spells) and its count towards its target; type 0 is none.
+    public int m7Num = 5;
     public int m8Num;
     public int m9Num;
     public int m7CurrVal;
     public int m8CurrVal;
     public int m9CurrVal;
+    public int m7Target = 10;
+    public int m8Target;
+    public int m9Target;
 
     [Header("Events")]
     [NonSerialized]
@@ -183,15 +187,29 @@ public class GameManager : MonoBehaviour {
 
     //Skill Times
     public float getMaxSkillActiveTime(int skillNum) {
-        return 0;
+        // The instant spells (1, 3, 6) show as active for 2 seconds, the auras (2, 4, 7, 8) last
+        // 10, and the freeze as long as useSkillFreeze holds the enemies.
+        if (skillNum == 5) {
+            float dur = (resLvlSkill5 - 1) * 0.25f;
+            if (dur < 0) { dur = 0; }
+            return 3 + dur;
+        } else if (skillNum == 2 || skillNum == 4 || skillNum == 7 || skillNum == 8) {
+            return 10;
+        }
+        return 2;
     }
 
     public float getMaxSkillCooldownTime(int skillNum) {
-        return 0;
+        return 60;
     }
 
     //Missions
     public void checkMissionCompletion() {
+        if ((m7Num > 0 && m7CurrVal >= m7Target) || (m8Num > 0 && m8CurrVal >= m8Target) || (m9Num > 0 && m9CurrVal >= m9Target)) {
+            UIManager.Instance.uiMissionNotif.SetActive(true);
+            UIManager.Instance.menuMissionNotif.SetActive(true);
+            UIManager.Instance.innerMissionNotif.SetActive(true);
+        }
     }
 
     //Check Times
@@ -248,6 +266,37 @@ public class GameManager : MonoBehaviour {
             ui.orcHordeImage.color = UIManager.colorWhite;
         }
 
+        //Skills
+        skillActive1 = countDown(skillActive1);
+        skillActive2 = countDown(skillActive2);
+        skillActive3 = countDown(skillActive3);
+        skillActive4 = countDown(skillActive4);
+        skillActive5 = countDown(skillActive5);
+        skillActive6 = countDown(skillActive6);
+        skillActive7 = countDown(skillActive7);
+        skillActive8 = countDown(skillActive8);
+        skillCooldown1 = countDown(skillCooldown1);
+        skillCooldown2 = countDown(skillCooldown2);
+        skillCooldown3 = countDown(skillCooldown3);
+        skillCooldown4 = countDown(skillCooldown4);
+        skillCooldown5 = countDown(skillCooldown5);
+        skillCooldown6 = countDown(skillCooldown6);
+        skillCooldown7 = countDown(skillCooldown7);
+        skillCooldown8 = countDown(skillCooldown8);
+        // Rain of Fire (skills 1 and 6) and Death Awaits (skill 3) particles go out with the skill.
+        if (skillActive1 <= 0 && skillActive6 <= 0) {
+            setAllActive(ui.particlesRainOfFire, false);
+        }
+        if (skillActive3 <= 0) {
+            setAllActive(ui.particlesDeathAwaits, false);
+        }
+        float[] active = { 0, skillActive1, skillActive2, skillActive3, skillActive4, skillActive5, skillActive6, skillActive7, skillActive8 };
+        float[] cooldown = { 0, skillCooldown1, skillCooldown2, skillCooldown3, skillCooldown4, skillCooldown5, skillCooldown6, skillCooldown7, skillCooldown8 };
+        updateSkillButton(useSkillNum1, active, cooldown, ui.skillButton1, ui.skillFillYellow1, ui.skillFillGrey1, ui.skillTimeText1);
+        updateSkillButton(useSkillNum2, active, cooldown, ui.skillButton2, ui.skillFillYellow2, ui.skillFillGrey2, ui.skillTimeText2);
+        updateSkillButton(useSkillNum3, active, cooldown, ui.skillButton3, ui.skillFillYellow3, ui.skillFillGrey3, ui.skillTimeText3);
+        updateSkillButton(useSkillNum4, active, cooldown, ui.skillButton4, ui.skillFillYellow4, ui.skillFillGrey4, ui.skillTimeText4);
+
         //Temporary 2x Speed
         if (iap2xSpeedTemp > 0) {
             iap2xSpeedTemp -= Time.unscaledDeltaTime;
@@ -259,6 +308,33 @@ public class GameManager : MonoBehaviour {
             }
         }
         Time.timeScale = settings2xSpeed;
+    }
+
+    //Count Down a Timer to 0
+    float countDown(float timer) {
+        return timer > 0 ? Math.Max(0, timer - Time.deltaTime) : 0;
+    }
+
+    void setAllActive(List<GameObject> objects, bool active) {
+        for (int i = 0; i < objects.Count; i++) {
+            objects[i].SetActive(active);
+        }
+    }
+
+    //Skill Slot Button
+    void updateSkillButton(int skillNum, float[] active, float[] cooldown, Button button, Image fillYellow, Image fillGrey, Text timeText) {
+        // An empty slot is left to updateSkillPanel's equip prompt.
+        if (skillNum == 0) { return; }
+        // Disabled until the cooldown ends, with its seconds left: a yellow fill while the skill is
+        // active, then a grey one.
+        bool coolingDown = cooldown[skillNum] > 0;
+        button.enabled = !coolingDown;
+        fillYellow.gameObject.SetActive(coolingDown && active[skillNum] > 0);
+        fillGrey.gameObject.SetActive(coolingDown && active[skillNum] <= 0);
+        timeText.gameObject.SetActive(coolingDown);
+        fillYellow.fillAmount = active[skillNum] / getMaxSkillActiveTime(skillNum);
+        fillGrey.fillAmount = cooldown[skillNum] / getMaxSkillCooldownTime(skillNum);
+        timeText.text = Math.Ceiling(cooldown[skillNum]) + "s";
     }
 
     //Bounty Boss
