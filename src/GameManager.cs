@@ -339,10 +339,10 @@ public class GameManager : MonoBehaviour {
 
     //Bounty Boss
     public string getBountyName() {
-        return string.Empty;
+        return EnemyManager.Instance.listBountyBosses[bountyEnemy].name;
     }
 
     public string getBountySkillText() {
-        return string.Empty;
+        return EnemyManager.Instance.listBountyBosses[bountyEnemy].skillText;
     }
 }
