@@ -176,10 +176,6 @@ namespace UnityEngine {
         public static implicit operator Vector3(Vector2 v) {
             return new Vector3(v.x, v.y, 0);
         }
-
-        public static implicit operator Vector2(Vector3 v) {
-            return new Vector2(v.x, v.y);
-        }
     }
 
     public struct Vector3 {
@@ -235,7 +231,7 @@ namespace UnityEngine {
         public static Color yellow { get { return new Color(1, 1, 0); } }
     }
 
-    public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer, Android, IPhonePlayer, WebGLPlayer }
+    public enum RuntimePlatform { LinuxPlayer, Android, WebGLPlayer }
 
     public enum KeyCode { Escape }
 
@@ -270,17 +266,13 @@ namespace UnityEngine {
         public static int Range(int min, int max) {
             return random.Next(min, max);
         }
-
-        public static float Range(float min, float max) {
-            return min + (float)random.NextDouble() * (max - min);
-        }
     }
 
     // Serializes a script's own public fields, as Unity's JsonUtility does, through System.Text.Json.
     public static class JsonUtility {
         static IEnumerable<FieldInfo> fields(object obj) {
             foreach (FieldInfo f in obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-                if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && f.DeclaringType.Assembly != typeof(Object).Assembly) { yield return f; }
+                if (!f.IsDefined(typeof(NonSerializedAttribute), false) && f.DeclaringType.Assembly != typeof(Object).Assembly) { yield return f; }
             }
         }
 
