@@ -285,10 +285,10 @@ public class GameManager : MonoBehaviour {
         skillCooldown8 = countDown(skillCooldown8);
         // Rain of Fire (skills 1 and 6) and Death Awaits (skill 3) particles go out with the skill.
         if (skillActive1 <= 0 && skillActive6 <= 0) {
-            setAllActive(ui.particlesRainOfFire, false);
+            hideAll(ui.particlesRainOfFire);
         }
         if (skillActive3 <= 0) {
-            setAllActive(ui.particlesDeathAwaits, false);
+            hideAll(ui.particlesDeathAwaits);
         }
         float[] active = { 0, skillActive1, skillActive2, skillActive3, skillActive4, skillActive5, skillActive6, skillActive7, skillActive8 };
         float[] cooldown = { 0, skillCooldown1, skillCooldown2, skillCooldown3, skillCooldown4, skillCooldown5, skillCooldown6, skillCooldown7, skillCooldown8 };
@@ -315,9 +315,9 @@ public class GameManager : MonoBehaviour {
         return timer > 0 ? Math.Max(0, timer - Time.deltaTime) : 0;
     }
 
-    void setAllActive(List<GameObject> objects, bool active) {
+    void hideAll(List<GameObject> objects) {
         for (int i = 0; i < objects.Count; i++) {
-            objects[i].SetActive(active);
+            objects[i].SetActive(false);
         }
     }
 
