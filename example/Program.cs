@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the game and reads commands from standard input, one a line, until the input ends or the
-/// game quits. `--platform Android` or `--platform WebGLPlayer` picks the platform.
+/// game quits; the end of the input quits the game. `--platform Android` or `--platform WebGLPlayer` picks the platform.
 /// </summary>
 public static class Program {
     public static void Main(string[] args) {
@@ -15,5 +15,6 @@ public static class Program {
         while (!Application.hasQuit && (line = Console.ReadLine()) != null) {
             Console.Write(Host.run(line));
         }
+        if (!Application.hasQuit) { Application.Quit(); }
     }
 }

@@ -23,6 +23,11 @@ public class DataManager : MonoBehaviour {
         Instance = this;
     }
 
+    //Quit: the progress since the last save is kept
+    void OnApplicationQuit() {
+        saveData(true);
+    }
+
     //Save
     public void saveData(bool _fullSave) {
         // Every save writes the whole file, whatever the flag.

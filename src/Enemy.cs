@@ -101,10 +101,14 @@ public class Enemy : MonoBehaviour {
             EnemyManager.Instance.orcsInPlay--;
             GameManager.Instance.statOrcHordeKills++;
         }
+        Destroy(gameObject);
+    }
+
+    //On Destroy: a bounty boss gone any way frees the spawn
+    void OnDestroy() {
         if (isBountyBoss) {
             GameManager.Instance.bountyIsSpawned = false;
         }
-        Destroy(gameObject);
     }
 
     //Reached the End of the Path
@@ -112,7 +116,6 @@ public class Enemy : MonoBehaviour {
         isInGameArea = false;
         if (isBountyBoss) {
             // The bounty boss leaves with the HP it has left.
-            GameManager.Instance.bountyIsSpawned = false;
             EnemyManager.Instance.listCurrEnemies.Remove(this);
             Destroy(gameObject);
             return;

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): not the engine, only the members this project calls,
 // and a frame loop that runs its scripts as the engine would. Awake runs when a component is added,
 // OnEnable when an object is shown, Start before a component's first Update, and Update every frame
-// for components on shown objects. Nothing is drawn.
+// for components on shown objects. Destroy calls OnDestroy, and Application.Quit calls
+// OnApplicationQuit on the shown objects' scripts. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +18,7 @@ namespace UnityEngine {
             if (go == null) { return; }
             go.destroyed = true;
             Engine.objects.Remove(go);
+            Engine.call(go, "OnDestroy");
             for (int i = 0; i < go.transform.children.Count; i++) {
                 Destroy(go.transform.children[i].gameObject);
             }
@@ -243,6 +245,9 @@ namespace UnityEngine {
 
         public static void Quit() {
             hasQuit = true;
+            foreach (GameObject go in Engine.objects.ToArray()) {
+                if (go.activeInHierarchy) { Engine.call(go, "OnApplicationQuit"); }
+            }
         }
     }
 

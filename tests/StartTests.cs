@@ -160,8 +160,27 @@ public class StartTests {
     }
 
     [Fact]
-    public void PauseAndBackKey_MenuPausesAndEscapeClosesThenQuits() {
-        TestScene.start(RuntimePlatform.Android);
+    public void Quit_SavesTheProgressForTheNextStart() {
+        string dir = TestScene.start(save: save("\"onWaveNum\":1000,\"onTutNum\":99,\"useSkillNum1\":1,\"resLvlSkill1\":3", 2));
+        Host.run("click clickedOfflineCollectButton");
+        Host.wait(9.5f);
+        Host.run("click useSkill 1");
+        Host.wait(1);
+        Host.run("click clickedDailyPlayButton");
+        Host.run("click clickedDailyPlayCollect");
+        int gold = GameManager.Instance.resGold;
+        Application.Quit();
+
+        TestScene.start(save: File.ReadAllText(Path.Combine(dir, "save.json")));
+        Assert.Equal("Wave 1001", ui.waveNumText.text);
+        Assert.Equal(gold, GameManager.Instance.resGold);
+        Assert.False(ui.dailyPlayButton.activeSelf);
+        Assert.False(ui.offGoldNoIap.activeSelf);
+    }
+
+    [Fact]
+    public void PauseAndBackKey_MenuPausesAndEscapeClosesThenQuitsAndSaves() {
+        string dir = TestScene.start(RuntimePlatform.Android);
         Host.run("click openMainMenu");
         Assert.True(ui.gameIsPaused);
         Host.run("key Escape");
@@ -171,5 +190,6 @@ public class StartTests {
         Assert.False(Application.hasQuit);
         Host.run("key Escape");
         Assert.True(Application.hasQuit);
+        Assert.True(File.Exists(Path.Combine(dir, "save.json")));
     }
 }

@@ -189,6 +189,22 @@ public class WaveTests {
     }
 
     [Fact]
+    public void BountyBoss_ClearedAfterALeakFreesTheSpawn() {
+        TestScene.start(save: "{\"onTutNum\":99,\"statHighestWave\":450,\"bountySpawns\":2}", server: "{\"bounty\":{\"enemy\":0,\"maxHp\":1000,\"currHp\":1000}}");
+        Host.run("click clickedBountySpawn");
+        enemies.Find(e => e.isBountyBoss).speed = 0;
+        while (!ui.defeatPanel.activeSelf) { Host.wait(1); }
+        Host.run("click buttonDefeatContinue");
+        Host.wait(5);
+        Assert.DoesNotContain(enemies, e => e.isBountyBoss);
+        Host.run("click clickedBountyButton");
+        Assert.True(ui.bountyReadyToPlay.activeSelf);
+        Assert.False(ui.bountyReadyToPlayActiveCover.activeSelf);
+        Host.run("click clickedBountySpawn");
+        Assert.Contains(enemies, e => e.isBountyBoss);
+    }
+
+    [Fact]
     public void ChallengeMap_PlayKillsLeakAndBackToTheMainMap() {
         TestScene.start();
         TestScene.endTutorial();
