@@ -70,15 +70,18 @@ public static class Host {
         return null;
     }
 
-    //Show: UIManager's shown objects, and its shown texts with what they say
+    //Show: UIManager's shown objects, and its and the tower info menu's shown texts with what they say
     public static string show() {
         List<string> lines = new List<string>();
-        foreach (FieldInfo f in typeof(UIManager).GetFields()) {
-            foreach (object value in SceneBuilder.values(f.GetValue(UIManager.Instance))) {
-                if (value is GameObject && ((GameObject)value).activeInHierarchy) {
-                    lines.Add(((GameObject)value).name);
-                } else if (value is Text && ((Text)value).gameObject.activeInHierarchy) {
-                    lines.Add(((Text)value).name + ": " + ((Text)value).text);
+        object[] scripts = { UIManager.Instance, TowerManager.Instance.infoTowerMenu.GetComponent<TowerInfoMenu>() };
+        foreach (object script in scripts) {
+            foreach (FieldInfo f in script.GetType().GetFields()) {
+                foreach (object value in SceneBuilder.values(f.GetValue(script))) {
+                    if (value is GameObject && ((GameObject)value).activeInHierarchy) {
+                        lines.Add(((GameObject)value).name);
+                    } else if (value is Text && ((Text)value).gameObject.activeInHierarchy) {
+                        lines.Add(((Text)value).name + ": " + ((Text)value).text);
+                    }
                 }
             }
         }

@@ -151,9 +151,11 @@ public class UiTests {
         TowerInfoMenu info = TowerManager.Instance.infoTowerMenu.GetComponent<TowerInfoMenu>();
         Assert.Equal("Archer", info.towerNameText.text);
         Assert.Equal("9 DPS", info.towerDpsText.text);
+        Assert.Contains("towerNameText: Archer\ntowerDpsText: 9 DPS\n", Host.show());
 
         // The ad damage boost doubles it and each ad milestone adds 10%.
-        TowerManager.Instance.infoTowerMenu.SetActive(false);
+        Host.run("click clickedExitButton infoTowerMenu");
+        Assert.DoesNotContain("towerNameText", Host.show());
         ui.videoAdDmgBoostTimer = 60;
         GameManager.Instance.adMilestones = 5;
         Host.run("click clickedTowerInfoButton Phoenix");
