@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the game and reads commands from standard input, one a line, until the input ends or the
-/// game quits; the end of the input quits the game. `--platform Android` or `--platform WebGLPlayer` picks the platform.
+/// game quits; the end of the input quits the game. `--platform Android` or `--platform WebGLPlayer`
+/// picks the platform.
 /// </summary>
 public static class Program {
     public static void Main(string[] args) {
