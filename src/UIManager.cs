@@ -1499,10 +1499,9 @@ public class UIManager : MonoBehaviour {
 
     //Video Ad - Watch Ad Button
     public void clickedWatchAdButton() {
-        // Pauses the game while the ad plays. If no ad is ready, the flag stays set until
-        // HandleShowResult clears it.
-        isWatchingAd = true;
+        // Pauses the game while the ad plays. If no ad is ready, nothing happens.
         if (Advertisement.IsReady("rewardedVideo")) {
+            isWatchingAd = true;
             var options = new ShowOptions { resultCallback = HandleShowResult };
             Advertisement.Show("rewardedVideo", options);
         }
@@ -1514,6 +1513,9 @@ public class UIManager : MonoBehaviour {
         inappAttributes.Add("ad_provider", "UnityAds");
         AppsFlyer.trackRichEvent("ad_watched", inappAttributes);
         isWatchingAd = false;
+        if (result != ShowResult.Finished) {
+            return;
+        }
         videoAdExitButton.SetActive(false);
         videoAdDesc.text = "Enjoy your reward!";
         videoAdWatchButton.SetActive(false);
@@ -2217,8 +2219,8 @@ public class UIManager : MonoBehaviour {
             mainCamera.transform.position = new Vector3(-4, 20, -2);
         }
 
-        // Towers go back to their main-map slots. numActiveTowers is rebuilt from zero, the value
-        // doChallengeMap left it at.
+        // Towers go back to their main-map slots, and numActiveTowers is counted again from zero.
+        TowerManager.Instance.numActiveTowers = 0;
         for (int i = 0; i < TowerManager.Instance.listTowers.Count; ++i) {
             Tower currTower = TowerManager.Instance.listTowers[i];
             if (currTower.onPlaceNum > 0) {

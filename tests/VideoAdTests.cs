@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 
 public class VideoAdTests {
@@ -16,6 +17,7 @@ public class VideoAdTests {
     public void VideoAd_ButtonAfterFiveMinutesOfPlayThenWatch() {
         TestScene.start();
         TestScene.endTutorial();
+        TestScene.holdEnemies();
         GameManager.Instance.statTimePlayed = 290;
         Host.wait(125);
         Assert.False(ui.videoAdButton.activeSelf);
@@ -27,6 +29,12 @@ public class VideoAdTests {
         Assert.False(ui.videoAdButton.activeSelf);
         Assert.True(ui.videoAdWatchButton.activeSelf);
         Assert.Equal("0 / 5 ads", ui.adMilestoneNoProgressText.text);
+        // With no ad ready the button does nothing, and the game is not left paused.
+        Advertisement.isInitialized = false;
+        Host.run("click clickedWatchAdButton");
+        Assert.False(ui.gameIsPaused);
+        Assert.True(ui.videoAdWatchButton.activeSelf);
+        Advertisement.isInitialized = true;
         Host.run("click clickedWatchAdButton");
         Assert.False(ui.isWatchingAd);
         Assert.True(ui.videoAdCollectButton.activeSelf);

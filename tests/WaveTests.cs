@@ -222,6 +222,8 @@ public class WaveTests {
         Assert.Same(tm.listPlacementsChallenge, tm.listTowerPlacements);
         Assert.Equal(65, knight.transform.position.y);
         Assert.Equal(3, knight.onPlaceNum);
+        // A tower built on the challenge map counts there; back on the main map only the knight does.
+        tm.numActiveTowers = 1;
         Assert.Equal(gm.calcNewEnemyHp(10, 1, 101), EnemyManager.Instance.challengeEnemyHp);
         Assert.True(ui.challengeMapStartButton.activeSelf);
         Host.wait(2);
