@@ -180,7 +180,7 @@ public class GameManager : MonoBehaviour {
                 x10 = 5 + 5 * ((i - 10000) / 100);
             }
             float additive = 2f + (float)x0 * x1 * x2 * x3 * x4 * x5 * x6 * x7 * x8 * x9 * x10;
-            hp += System.Math.Round((double)(additive * i), 0);
+            hp += System.Math.Round(additive * i, 0);
         }
         return hp;
     }
